@@ -4,21 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Diagnostics;
 
-[System.Serializable]
-public class Quest
-{
-    public int id;
-    public bool success;
-}
-
-[System.Serializable]
-public class GameData
-{
-    public string date;
-    public string time;
-    public System.Collections.Generic.List<Quest> quests = new System.Collections.Generic.List<Quest>();
-}
-
 public class jsontraining3 : MonoBehaviour
 {
     public static string static_text;

@@ -333,4 +333,5 @@ public class Quest {
     public float LeftHandPinky3;
 
     public int id;
+    public bool success;
 }

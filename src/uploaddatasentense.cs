@@ -7,13 +7,6 @@ using System;
 using System.Text;
 using System.Net;
 using System.Collections.Specialized;
-/// <summary>
-/// Holds 42 doubles, the same count as one frame of joint samples in handss.
-/// </summary>
-public class GameData
-{
-    public double[] handdata = new double[42];
-}
 public class uploaddatasentense : MonoBehaviour
 {
     private GameData gameData = new GameData();

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the example as its command would, in a fresh folder, and returns what it printed.</summary>
+static class Host
+{
+    /// <summary>No request leaves this machine: the default proxy is a closed loopback port until a test starts a server.</summary>
+    [ModuleInitializer]
+    internal static void Init() => Proxy(1);
+
+    public static void Proxy(int port)
+    {
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+        WebRequest.DefaultWebProxy = HttpClient.DefaultProxy;
+    }
+
+    public static string Folder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "glove-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Directory.SetCurrentDirectory(dir);
+        return dir;
+    }
+
+    public static string Run(params string[] args)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            Assert.Equal(0, Example.Main(args));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    /// <summary>A glove recording whose every joint of every frame is given by angle(frame, index).</summary>
+    public static string Pose(int frames, Func<int, int, double> angle)
+    {
+        string[] lines = new string[frames];
+        for (int f = 0; f < frames; f++)
+        {
+            string[] v = new string[96];
+            for (int i = 0; i < 96; i++)
+                v[i] = angle(f, i).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            lines[f] = string.Join(" ", v);
+        }
+        File.WriteAllLines("pose.txt", lines);
+        return "pose.txt";
+    }
+}
