@@ -149,6 +149,8 @@ public class JSONtraining : MonoBehaviour
         times++;
         if (times % 24 == 0)
         {
+            // Each sample is a new Quest, so the list keeps every sample with its own values and id.
+            q1 = new Quest();
             // The stamp uses the current culture's short formats, so the date and time text in the
             // file depends on the machine's locale.
             gameData.date = DateTime.Now.ToShortDateString();
