@@ -260,7 +260,7 @@ public class jsontraining6 : MonoBehaviour {
 public static class NAudioPlayer {
     public static AudioClip FromMp3Data(byte[] data) {
         // MP3 is decoded to PCM, then wrapped as WAV bytes in memory for WAV to parse.
-        WAV wav = new WAV(AudioMemStream(NAudio.Wave.WaveFormatConversionStream.CreatePcmStream(new NAudio.Wave.Mp3FileReader(new MemoryStream(data)))).ToArray());
+        WAV wav = new WAV(AudioMemStream(NAudio.Wave.WaveFormatConversionStream.CreatePcmStream(new NAudio.Wave.Mp3FileReaderBase(new MemoryStream(data), format => new NLayer.NAudioSupport.Mp3FrameDecompressor(format)))).ToArray());
         UnityEngine.Debug.Log(wav);
         // The clip has one channel and is filled from LeftChannel only.
         AudioClip audioClip = AudioClip.Create("testSound", wav.SampleCount, 1, wav.Frequency, false);
