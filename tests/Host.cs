@@ -20,6 +20,32 @@ static class Host
         WebRequest.DefaultWebProxy = HttpClient.DefaultProxy;
     }
 
+    /// <summary>The outside-servers stand-in on a free loopback port, with the proxy pointed at it.</summary>
+    public static OutsideServers Servers(string answers)
+    {
+        OutsideServers servers = new OutsideServers(0, answers.Split(' ', StringSplitOptions.RemoveEmptyEntries), "uploads");
+        Proxy(servers.Port);
+        return servers;
+    }
+
+    /// <summary>Runs stubs/setup in the current folder.</summary>
+    public static void Setup()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "glove.slnx")))
+            dir = Path.GetDirectoryName(dir);
+        System.Diagnostics.Process.Start("bash", Path.Combine(dir, "stubs", "setup")).WaitForExit();
+    }
+
+    /// <summary>The lines of spoken.txt once the speech program, which runs on its own, has written the count expected.</summary>
+    public static string[] Spoken(int count)
+    {
+        for (int i = 0; i < 100 && (!File.Exists("spoken.txt") || File.ReadAllLines("spoken.txt").Length < count); i++)
+            System.Threading.Thread.Sleep(100);
+        System.Threading.Thread.Sleep(200);
+        return File.ReadAllLines("spoken.txt");
+    }
+
     public static string Folder()
     {
         string dir = Path.Combine(Path.GetTempPath(), "glove-test-" + Guid.NewGuid().ToString("N"));

@@ -10,9 +10,8 @@ public class SpeechTests
     [Fact]
     public void HelloWorldPlaysThePhraseFromTheSpeechServiceAtStartAndEvery120Frames()
     {
-        string dir = Host.Folder();
-        using OutsideServers servers = new OutsideServers(0, new string[0], Path.Combine(dir, "uploads"));
-        Host.Proxy(servers.Port);
+        Host.Folder();
+        using OutsideServers servers = Host.Servers("");
         string log = Host.Run("HelloWorld", "--frames", "120");
 
         byte[] mp3;
@@ -25,6 +24,5 @@ public class SpeechTests
         Assert.Equal(2, log.Split(Environment.NewLine).Count(l => l == "spoke 一杯冰紅茶"));
         // NAudio's reader reports the decoded length one sample short of the frames' total.
         Assert.Contains($"AudioSource Gloves: {samples - 1} samples, {frequency} Hz, playing", log);
-        Host.Proxy(1);
     }
 }
