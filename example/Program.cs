@@ -20,10 +20,12 @@ public static class Example
     {
         if (args.Length == 0)
         {
-            Console.WriteLine("usage: example COMPONENT[,COMPONENT...] [--frames N] [--key FRAME:KEY] [--pose FILE] [--event FRAME:EClap|EPoke]");
+            Console.WriteLine("usage: example COMPONENT[,COMPONENT...] [--frames N] [--key FRAME:KEY] [--pose FILE] [--event FRAME:EClap|EPoke] [--realtime]");
             return 2;
         }
         int frames = 1;
+        bool realtime = args.Contains("--realtime");
+        args = args.Where(a => a != "--realtime").ToArray();
         string[] pose = { };
         List<(int frame, KeyCode key)> keys = new List<(int, KeyCode)>();
         List<(int frame, EEventObjectType type)> events = new List<(int, EEventObjectType)>();
@@ -58,6 +60,9 @@ public static class Example
                 Hi5_Interaction_Message.GetInstance().DispenseMessage(Hi5_Glove_Interaction_Message.Hi5_MessageMessageKey.messageObjectEvent,
                     new Hi5_Glove_Interaction_Object_Event_Data { mObjectId = item.idObject, mEventType = e.type }, null, null, null);
             Engine.RunFrame(keys.Where(k => k.frame == frame).Select(k => k.key));
+            // As in Unity a frame then lasts 1/60 s, for scripts whose programs beside them must keep up.
+            if (realtime)
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(Time.deltaTime));
         }
         PrintScreen();
         return 0;

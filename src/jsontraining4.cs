@@ -77,6 +77,7 @@ public class jsontraining4 : MonoBehaviour
         p.StandardInput.WriteLine("123");
         p.StandardInput.WriteLine("123");
         p.StandardInput.AutoFlush = true;
+        p.StandardInput.WriteLine("exit");
         StreamReader stdOutput = p.StandardOutput;
         // Standard output is drained before WaitForExit, so cmd cannot stall on a full output pipe
         // while this thread waits for it to exit.
