@@ -55,8 +55,9 @@ public class OutsideServers : IDisposable
             {
                 client = listener.AcceptTcpClient();
             }
-            catch (SocketException)
+            catch (Exception)
             {
+                // Stopped.
                 return;
             }
             new Thread(() => Serve(client)) { IsBackground = true }.Start();
