@@ -160,10 +160,7 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
 
-    public class Behaviour : Component
-    {
-        public bool enabled = true;
-    }
+    public class Behaviour : Component { }
 
     public class MonoBehaviour : Behaviour
     {
@@ -292,8 +289,6 @@ namespace UnityEngine
             Quaternion r = q * new Quaternion(v.x, v.y, v.z, 0) * new Quaternion(-q.x, -q.y, -q.z, q.w);
             return new Vector3(r.x, r.y, r.z);
         }
-
-        public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
     }
 
     public struct Color
@@ -371,7 +366,6 @@ namespace UnityEngine
     public class WWW
     {
         public byte[] bytes = new byte[0];
-        public string error;
 
         public WWW(string url)
         {
@@ -380,20 +374,13 @@ namespace UnityEngine
             try
             {
                 using (HttpClient client = new HttpClient())
-                using (HttpResponseMessage response = client.GetAsync(url).GetAwaiter().GetResult())
-                {
-                    bytes = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
-                    if (!response.IsSuccessStatusCode)
-                        error = (int)response.StatusCode + " " + response.ReasonPhrase;
-                }
+                    bytes = client.GetByteArrayAsync(url).GetAwaiter().GetResult();
             }
-            catch (Exception e)
+            catch (HttpRequestException)
             {
-                error = e.Message;
+                // A failed download leaves no bytes, as in Unity.
             }
         }
-
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
     }
 
     public static class JsonUtility
@@ -451,13 +438,12 @@ namespace UnityEngine.UI
 
     public class Image : Graphic { }
 
-    /// <summary>The value is kept within minValue..maxValue.</summary>
+    /// <summary>The value is kept within 0..maxValue.</summary>
     public class Slider : MonoBehaviour
     {
-        private float min, max = 1, current;
+        private float max = 1, current;
 
-        public float minValue { get => min; set { min = value; this.value = current; } }
         public float maxValue { get => max; set { max = value; this.value = current; } }
-        public float value { get => current; set => current = Math.Clamp(value, min, max); }
+        public float value { get => current; set => current = Math.Clamp(value, 0, max); }
     }
 }
