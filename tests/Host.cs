@@ -54,14 +54,17 @@ static class Host
         return dir;
     }
 
-    public static string Run(params string[] args)
+    public static string Run(params string[] args) => Capture(() => Assert.Equal(0, Example.Main(args)));
+
+    /// <summary>What the action printed.</summary>
+    public static string Capture(Action action)
     {
         TextWriter console = Console.Out;
         StringWriter output = new StringWriter();
         Console.SetOut(output);
         try
         {
-            Assert.Equal(0, Example.Main(args));
+            action();
         }
         finally
         {

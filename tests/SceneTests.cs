@@ -20,13 +20,12 @@ public class SceneTests
         Engine.Reset();
         GameObject root = Example.Build(new[] { "rotation_test" });
         root.transform.localEulerAngles = new Vector3(0, 0, 90);
-        System.IO.TextWriter console = Console.Out;
-        System.IO.StringWriter log = new System.IO.StringWriter();
-        Console.SetOut(log);
-        Engine.RunFrame(new KeyCode[0]);
-        Engine.RunFrame(new KeyCode[0]);
-        Console.SetOut(console);
-        string[] lines = log.ToString().Split(Environment.NewLine);
+        string log = Host.Capture(() =>
+        {
+            Engine.RunFrame(new KeyCode[0]);
+            Engine.RunFrame(new KeyCode[0]);
+        });
+        string[] lines = log.Split(Environment.NewLine);
         Assert.Equal("世界坐标为：(0.00, 0.00, 0.00)", lines[0]);
         Assert.Equal("本地坐标为：(0.00, 0.00, 0.00)", lines[1]);
         Assert.Equal(2, lines.Count(l => l == "旋转角度为：" + (float)Math.Sin(Math.PI / 4)));
