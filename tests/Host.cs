@@ -74,6 +74,9 @@ static class Host
     }
 
     /// <summary>A glove recording whose every joint of every frame is given by angle(frame, index).</summary>
+    /// <summary>One frame, every angle distinct, held for the whole run.</summary>
+    public static string StillPose() => Pose(1, (f, i) => i * 7 % 360);
+
     public static string Pose(int frames, Func<int, int, double> angle)
     {
         string[] lines = new string[frames];

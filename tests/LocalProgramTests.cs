@@ -7,7 +7,7 @@ using Xunit;
 public class LocalProgramTests
 {
     // The 32 values of a line: right then left thumb z, y, z, y and the z of index, middle, ring and pinky 1-3, from the
-    // pose i * 7 % 360, folded into -180..180, written without sign.
+    // StillPose (i * 7 % 360), folded into -180..180, written without sign.
     static readonly int[] Joints = { 53, 52, 56, 55, 62, 65, 68, 71, 74, 77, 80, 83, 86, 89, 92, 95 };
     static readonly string Line = string.Join(" ", Joints.Concat(Joints.Select(i => i - 48)).Select(i => i * 7 % 360).Select(a => a > 180 ? 360 - a : a)) + ".\r\n";
 
@@ -19,7 +19,7 @@ public class LocalProgramTests
         // 1 before the start sign is ignored; 12 arms, words follow (a repeat is not appended), 12 speaks the sentence;
         // S drops the sentence begun with 3, D goes back to waiting for the start sign.
         Environment.SetEnvironmentVariable("PREDICT_ANSWERS", "1 12 1 1 2 12 12 3 12 2 12");
-        string log = Host.Run("uploadata", "--frames", "1450", "--pose", Host.Pose(1, (f, i) => i * 7 % 360), "--key", "1050:S", "--key", "1060:D", "--realtime");
+        string log = Host.Run("uploadata", "--frames", "1450", "--pose", Host.StillPose(), "--key", "1050:S", "--key", "1060:D", "--realtime");
         Assert.Equal(new[] { "咖啡", "咖啡", "杯", "咖啡杯", "绿茶", "杯", "杯" }, Host.Spoken(7));
         Assert.Contains("暂停", log);
     }
@@ -30,7 +30,7 @@ public class LocalProgramTests
         Host.Folder();
         Host.Setup();
         Environment.SetEnvironmentVariable("NMT_ANSWERS", "你好 谢谢");
-        Host.Run("jsontraining3", "--frames", "800", "--pose", Host.Pose(1, (f, i) => i * 7 % 360));
+        Host.Run("jsontraining3", "--frames", "800", "--pose", Host.StillPose());
         Assert.Equal(Line + Line, File.ReadAllText("C:/Users/user/Desktop/nmt/tmp/sign_infer/sign_infer_in.si"));
         Assert.Equal(new[] { "你好", "谢谢" }, Host.Spoken(2));
     }
@@ -42,7 +42,7 @@ public class LocalProgramTests
         Host.Setup();
         File.WriteAllText("F:/nmt/tmp/sign13_infer/sign_infer_out.cn", "你好\n一杯咖啡\n");
         string dir = Directory.GetCurrentDirectory();
-        Task run = Task.Run(() => Host.Run("jsontraining4", "--frames", "600", "--pose", Path.Combine(dir, Host.Pose(1, (f, i) => i * 7 % 360))));
+        Task run = Task.Run(() => Host.Run("jsontraining4", "--frames", "600", "--pose", Path.Combine(dir, Host.StillPose())));
         Assert.True(run.Wait(TimeSpan.FromSeconds(60)), "cmd never ended");
         Assert.Equal(Line, File.ReadAllText("F:/nmt/tmp/sign13_infer/sign_infer_in.si"));
         Assert.Equal(new[] { "一杯咖啡" }, Host.Spoken(1));

@@ -27,7 +27,7 @@ public class ServerTests
     {
         Host.Folder();
         using OutsideServers servers = Host.Servers("start 咖啡 咖啡 杯 start");
-        string log = Host.Run("uploaddata1", "--frames", "1200", "--pose", Host.Pose(1, (f, i) => i * 7 % 360));
+        string log = Host.Run("uploaddata1", "--frames", "1200", "--pose", Host.StillPose());
         // A repeated word is spoken but not appended; start closes the sentence and speaks it whole.
         Assert.Equal(new[] { "開始", "咖啡", "咖啡", "杯", "咖啡杯" }, Said(log));
         Assert.Contains("动作结束", log);
@@ -39,7 +39,7 @@ public class ServerTests
     {
         Host.Folder();
         using OutsideServers servers = Host.Servers("");
-        Host.Run("uploaddata1", "--frames", "600", "--pose", Host.Pose(1, (f, i) => i * 7 % 360));
+        Host.Run("uploaddata1", "--frames", "600", "--pose", Host.StillPose());
         AssertUploads(2, 42);
     }
 
@@ -48,7 +48,7 @@ public class ServerTests
     {
         Host.Folder();
         using OutsideServers servers = Host.Servers("咖啡 start 绿茶 start");
-        string log = Host.Run("uploaddatagreentea", "--frames", "900", "--pose", Host.Pose(1, (f, i) => i * 7 % 360));
+        string log = Host.Run("uploaddatagreentea", "--frames", "900", "--pose", Host.StillPose());
         Assert.Equal(new[] { "開始", "绿茶", "绿茶" }, Said(log));
         Assert.Contains("动作结束", log);
         AssertUploads(5, 38);
@@ -60,7 +60,7 @@ public class ServerTests
         Host.Folder();
         Host.Setup();
         using OutsideServers servers = Host.Servers("start 咖啡 start");
-        string log = Host.Run("uploaddataold", "--frames", "450", "--pose", Host.Pose(1, (f, i) => i * 7 % 360));
+        string log = Host.Run("uploaddataold", "--frames", "450", "--pose", Host.StillPose());
         Assert.Equal(new[] { "咖啡", "咖啡" }, Host.Spoken(2));
         Assert.Contains("动作结束", log);
         Assert.True(new FileInfo("spoken.wav").Length > 1000);
@@ -72,7 +72,7 @@ public class ServerTests
     {
         Host.Folder();
         using OutsideServers servers = Host.Servers("咖啡 杯");
-        string log = Host.Run("uploaddatasentense", "--frames", "430", "--pose", Host.Pose(1, (f, i) => i * 7 % 360));
+        string log = Host.Run("uploaddatasentense", "--frames", "430", "--pose", Host.StillPose());
         Assert.Equal(new[] { "咖啡", "杯" }, Said(log));
         Assert.Contains("Text Count: 辨识结果:杯" + Environment.NewLine, log);
         Assert.Contains("Text Record: 杯\n咖啡\n" + Environment.NewLine, log);
