@@ -124,7 +124,7 @@ public static class Example
     /// <summary>96 numbers: per hand (left, right) the wrist and 15 joints, x y z each.</summary>
     static void Pose(GameObject root, string line)
     {
-        float[] v = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+        float[] v = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
         int n = 0;
         for (int hand = 0; hand < 2; hand++)
         {

@@ -16,12 +16,15 @@ public class HelloWorld : MonoBehaviour
         // fixed rather than taken from the text.
         string url = "https://translate.google.com/translate_tts?ie=UTF-8&total=1&idx=0&textlen=32&client=tw-ob&q=" + word + "&tl=zh-TW";
 
-        WWW www = new WWW(url);
+        using WWW www = new WWW(url);
         yield return www;        
-        // The response is decoded as MP3 bytes; a failed request is not checked before decoding
-        // and playing.
-        audio.clip = NAudioPlayer.FromMp3Data(www.bytes);
-        audio.Play();
+        // The response is decoded as MP3 bytes; a failed request has nothing to decode and is not
+        // played.
+        if (string.IsNullOrEmpty(www.error))
+        {
+            audio.clip = NAudioPlayer.FromMp3Data(www.bytes);
+            audio.Play();
+        }
     }
     [System.Obsolete]
     void Start()

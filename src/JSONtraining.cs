@@ -275,9 +275,16 @@ public class JSONtraining : MonoBehaviour
         SP.gameData.Add(gamedata);
         string SaveJsonData = JsonUtility.ToJson(SP, true);//true美化字符串，提升可讀性
         // WriteAllText replaces any existing file, so the file holds only the samples collected in
-        // this run.
-        File.WriteAllText(path, SaveJsonData);
-        Debug.Log("SAVE: " + temp);
+        // this run. A save that fails, for want of drive F, is logged and the frame goes on.
+        try
+        {
+            File.WriteAllText(path, SaveJsonData);
+            Debug.Log("SAVE: " + temp);
+        }
+        catch (Exception error)
+        {
+            Debug.Log(error.Message);
+        }
     }
     void ReadData()//讀取JSON數據
     {

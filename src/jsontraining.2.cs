@@ -71,12 +71,14 @@ public class jsontraining3 : MonoBehaviour
 
         prc.StartInfo.FileName = "cmd.exe";
         prc.Start();
+        // Standard error, where the model logs, is read in the background so its pipe never fills.
+        prc.BeginErrorReadLine();
 
         prc.StandardInput.WriteLine(@"cd C:\Users\user\Desktop\nmt");
         prc.StandardInput.WriteLine("123");
-        // The trailing backslashes are passed to cmd as part of one line, and the input path
-        // matches the file written in Update.
-        prc.StandardInput.WriteLine(@"python -m nmt.nmt \  --out_dir=tmp/sign_model \ --inference_input_file=tmp/sign_infer/sign_infer_in.si \--inference_output_file=tmp/sign_infer");
+        // The input path matches the file written in Update, and the output path the file sound
+        // reads.
+        prc.StandardInput.WriteLine(@"python -m nmt.nmt --out_dir=tmp/sign_model --inference_input_file=tmp/sign_infer/sign_infer_in.si --inference_output_file=tmp/sign_infer/sign_infer_out.cn");
         prc.StandardInput.WriteLine("123");
 
         // AutoFlush is set after the earlier writes, so those lines may still be buffered until
@@ -84,13 +86,12 @@ public class jsontraining3 : MonoBehaviour
         prc.StandardInput.AutoFlush = true;
         prc.StandardInput.WriteLine("exit");
 
-        // Standard error is redirected but never read; the loop drains standard output so the
-        // child cannot block on a full pipe.
+        // The loop drains standard output so the child cannot block on a full pipe.
         System.IO.StreamReader output = prc.StandardOutput;
         string line;
         line = output.ReadLine();
-        // The line read last before EndOfStream is not printed.
-        while (!output.EndOfStream)
+        // Runs until the end of the output, so its last line is printed too.
+        while (line != null)
         {
 
             if (!string.IsNullOrEmpty(line))
@@ -221,9 +222,9 @@ public class jsontraining3 : MonoBehaviour
         {
             gameData.date = DateTime.Now.ToShortDateString();
             gameData.time = DateTime.Now.ToShortTimeString();
+            // Each sample is a new Quest, so every list entry keeps its own id.
+            q1 = new Quest();
             q1.id = temp;
-            // The same Quest instance is added on every sample, so every list entry refers to one
-            // object whose id is the latest temp.
             gameData.quests.Add(q1);
             // Slot order is fixed: 0-15 right hand, 16-31 left hand; each thumb gives z then y for
             // both joints, every other joint gives z only. Reordering changes the file columns.
@@ -334,10 +335,9 @@ public class jsontraining3 : MonoBehaviour
             // contents is never cleared, so each write rewrites the file with every sample line
             // since Start, one line per sample, newest last.
             System.IO.File.WriteAllText(path, contents);
-            // Pro runs synchronously and waits for the child cmd to exit, so the frame that
-            // triggers a sample stalls until the whole inference run finishes.
-            Pro();
-            sound();
+            // Pro waits for the child cmd to exit, so it and the speech run on a thread of their
+            // own, one run at a time, and the frame that triggers a sample does not stall.
+            new System.Threading.Thread(() => { lock (psound) { Pro(); sound(); } }).Start();
             temp++;
 
         }

@@ -6,7 +6,7 @@ using System.IO;
 /// <summary>
 /// Every 600th frame this samples 32 joint angles from both hands and writes them to the inference
 /// input file. It then runs the translation step and hands the last output line to the speech
-/// program. Update is blocked until both processes return.
+/// program. Both run on a thread of their own, so Update does not wait for them.
 /// </summary>
 public class jsontraining4 : MonoBehaviour
 {
@@ -72,6 +72,8 @@ public class jsontraining4 : MonoBehaviour
         p.StartInfo.RedirectStandardError = true;
         p.StartInfo.FileName = "cmd.exe";
         p.Start();
+        // Standard error is read in the background so its pipe never fills.
+        p.BeginErrorReadLine();
         p.StandardInput.WriteLine("F:");
         p.StandardInput.WriteLine(@"cd nmt");
         p.StandardInput.WriteLine("123");
@@ -82,7 +84,8 @@ public class jsontraining4 : MonoBehaviour
         // Standard output is drained before WaitForExit, so cmd cannot stall on a full output pipe
         // while this thread waits for it to exit.
         string curLine = stdOutput.ReadLine();
-        while (!stdOutput.EndOfStream)
+        // Runs until the end of the output, so its last line is printed too.
+        while (curLine != null)
         {
             if (!string.IsNullOrEmpty(curLine))
             {
@@ -192,6 +195,8 @@ public class jsontraining4 : MonoBehaviour
         {
             gameData.date = DateTime.Now.ToShortDateString();
             gameData.time = DateTime.Now.ToShortTimeString();
+            // Each sample is a new Quest, so every list entry keeps its own id.
+            q1 = new Quest();
             q1.id = temp;
             gameData.quests.Add(q1);
             // Slots 0 to 15 are the right hand and 16 to 31 the left. Slots 1, 3, 17 and 19 are
@@ -299,9 +304,9 @@ public class jsontraining4 : MonoBehaviour
             UnityEngine.Debug.Log(contents);
             File.WriteAllText(path, contents);
             // This order matters: the input file must be written before the translation runs, and
-            // sound reads the output that run produces.
-            Pro();
-            sound();
+            // sound reads the output that run produces. Both run on a thread of their own, one run
+            // at a time, so this frame does not wait for them.
+            new System.Threading.Thread(() => { lock (psound) { Pro(); sound(); } }).Start();
             temp++;
         }
     }

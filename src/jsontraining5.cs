@@ -93,11 +93,11 @@ public class jsontraining5 : MonoBehaviour
     }
     /// <summary>
     /// times counts frames only while check is true. It sits at 384 once a recording is complete
-    /// and goes back to 0 after S or D.
+    /// and goes back to 0 after S or D; until then A does not start another.
     /// </summary>
     void Update()
     {
-        if(Input.GetKeyDown(KeyCode.A))
+        if(Input.GetKeyDown(KeyCode.A) && times != 384)
         {
             check = true;
         }

@@ -82,7 +82,8 @@ public class jsontraining6 : MonoBehaviour {
     }
 
     void Update() {
-        if (Input.GetKeyDown(KeyCode.A)) {
+        // A recording waiting for S or D keeps times at 512, so A does not start another.
+        if (Input.GetKeyDown(KeyCode.A) && times != 512) {
             check = true;
             /*延时1s*/
             System.Threading.Thread.Sleep(1000);
@@ -225,12 +226,14 @@ public class jsontraining6 : MonoBehaviour {
             }
         }
         if (Input.GetKeyDown(KeyCode.S) && times == 512) {
+            // The name is taken once, so all 38 channels go to the same file.
+            string file = path +
+                    string.Format("predict_{0}_{1}.txt", DateTime.Now.Minute, DateTime.Now.Second);
             for (int i = 0; i < 38; i++) {
                 // The file is opened once per channel and gets one line each, giving 38 lines of
                 // 128 values. AppendText adds to an existing file with the same minute_second name
                 // rather than replacing it.
-                StreamWriter sw = File.AppendText(path +
-                    string.Format("predict_{0}_{1}.txt", DateTime.Now.Minute, DateTime.Now.Second));
+                StreamWriter sw = File.AppendText(file);
                 sw.WriteLine(hands[i]);
                 sw.Flush();
                 sw.Close();

@@ -16,9 +16,8 @@ public class rotation_test : MonoBehaviour {
     void Update() {
 
      
-        // rotation.z is the quaternion's z component, in the range -1 to 1, not an angle in
-        // degrees.
-        Debug.Log("旋转角度为：" + transform.rotation.z);
+        // The world rotation's z angle in degrees.
+        Debug.Log("旋转角度为：" + transform.rotation.eulerAngles.z);
         // count cycles from 0 to 49.
         count++;
         if (count == 50) {
@@ -29,8 +28,9 @@ public class rotation_test : MonoBehaviour {
     void exportCSV() {
         string csvPath = "F:\\Test.csv";
         System.IO.FileInfo fileInfo = new System.IO.FileInfo(csvPath);
-        // Setting Attributes throws FileNotFoundException unless Test.csv already exists.
-        fileInfo.Attributes = System.IO.FileAttributes.Normal;
+        // Setting Attributes needs the file, which the first export creates below.
+        if (fileInfo.Exists)
+            fileInfo.Attributes = System.IO.FileAttributes.Normal;
         var t = new StreamWriter(new FileStream(csvPath, FileMode.Append, FileAccess.Write), Encoding.UTF8);
         t.Write(transform.rotation.z + "\n");
         t.Flush();

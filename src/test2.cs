@@ -19,17 +19,16 @@ public class test2 : MonoBehaviour {
     void Update() {
         times++;
         if (times == 60) {
-            if (a <= 0) {
-                // Time.time does not change within a frame, so after this reset a is exactly 3.
+            // a is the time the countdown ends; once it is reached the countdown starts over.
+            if (a <= Time.time) {
+                // Time.time does not change within a frame, so after this reset 3 seconds are left.
                 a = Time.time + 3;
                 print("a -0:" + Time.time);
                 print("a -1:" + a);
             }
-            // Subtracts absolute time, not the frame delta. At a time of 10 s, a value of 1
-            // becomes -9.
-            a -= Time.time;
             print("a:" + Time.time);
-            text.GetComponent<Text>().text = Convert.ToString(a);
+            // The Text shows the seconds left.
+            text.GetComponent<Text>().text = Convert.ToString(a - Time.time);
             times = 0;
         }
     }

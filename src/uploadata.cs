@@ -62,6 +62,8 @@ public class uploadata : MonoBehaviour
     /// </summary>
     string[] hands = new string[38];
     bool use_txt;
+    /// <summary>Set by the predictor's first line, which says it has loaded.</summary>
+    bool loaded;
 
     string psoundPath = @"C:\Users\Alex Doe\Desktop\Demo\Debug\Demo.exe";
     Process psound = new Process();
@@ -150,54 +152,61 @@ public class uploadata : MonoBehaviour
             }
 
 
-            // A neutral answer while idle or already armed arms recognition.
-            if (temp == "-")
+            // Update's S and D change the state and phrase too, so each answer is handled under
+            // the same lock.
+            lock (p)
             {
-                if (state == 1 || state == 2)
+                // A neutral answer while idle or already armed arms recognition.
+                if (temp == "-")
                 {
-                    state = 2;
-                    Debug.Log("起始动作");
-                }
-            }
-            
-            if (temp != "-")
-            {
-                // Words count only after the start gesture. The first word moves the state to 3.
-                if (state == 2 || state == 3)
-                {
-                    sound(temp);
-                    // Stops the same word from being appended twice in a row, since consecutive
-                    // batches often give the same answer. The word is still spoken each time.
-                    if (!recongize_string.EndsWith(temp))
+                    if (state == 1 || state == 2)
                     {
-                        recongize_string += temp;
+                        state = 2;
+                        Debug.Log("起始动作");
                     }
-                    state = 3;
-                    Debug.Log(recongize_string);
-
                 }
-            }
+            
+                if (temp != "-")
+                {
+                    // Words count only after the start gesture. The first word moves the state to 3.
+                    if (state == 2 || state == 3)
+                    {
+                        sound(temp);
+                        // Stops the same word from being appended twice in a row, since consecutive
+                        // batches often give the same answer. The word is still spoken each time.
+                        if (!recongize_string.EndsWith(temp))
+                        {
+                            recongize_string += temp;
+                        }
+                        state = 3;
+                        Debug.Log(recongize_string);
 
-            // A neutral answer after words ends the phrase. The whole phrase is spoken, then
-            // cleared, and the state goes back to waiting.
-            if(temp=="-"&&state==3)
-            {
-                state = 1;
+                    }
+                }
 
-                sound(recongize_string);
+                // A neutral answer after words ends the phrase. The whole phrase is spoken, then
+                // cleared, and the state goes back to waiting.
+                if(temp=="-"&&state==3)
+                {
+                    state = 1;
+
+                    sound(recongize_string);
                 
-                recongize_string = "";
+                    recongize_string = "";
 
-                Debug.Log("动作结束");
-            }
+                    Debug.Log("动作结束");
+                }
 
-            // The first non-empty line while in state 0 is taken as the predictor having finished
-            // loading. This block runs last, so a "-" received in state 0 only sets state 1 and
-            // does not also arm.
-            if (temp != "" && state == 0)
-            {
-                Debug.Log("已完成模组加载");
-                state = 1;
+                // The first non-empty line while in state 0 is taken as the predictor having finished
+                // loading. This block runs last, so a "-" received in state 0 only sets state 1 and
+                // does not also arm. A later answer in state 0 was pending when S paused, and leaves
+                // the pause alone.
+                if (temp != "" && state == 0 && !loaded)
+                {
+                    loaded = true;
+                    Debug.Log("已完成模组加载");
+                    state = 1;
+                }
             }
         });
 
@@ -288,16 +297,19 @@ public class uploadata : MonoBehaviour
     void Update()
     {
         // S pauses recognition and drops any partial phrase. D resumes in the waiting state.
-        if (Input.GetKeyDown(KeyCode.S))
+        lock (p)
         {
-            state = 0;
-            recongize_string = "";
-            Debug.Log("暂停");
-        }
-        if(Input.GetKeyDown(KeyCode.D))
-        {
-            state = 1;
-            Debug.Log("开始");
+            if (Input.GetKeyDown(KeyCode.S))
+            {
+                state = 0;
+                recongize_string = "";
+                Debug.Log("暂停");
+            }
+            if(Input.GetKeyDown(KeyCode.D))
+            {
+                state = 1;
+                Debug.Log("开始");
+            }
         }
 
         // Sampling runs only while the state is not 0. A batch paused partway keeps its collected

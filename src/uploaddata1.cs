@@ -82,17 +82,20 @@ public class uploaddata1: MonoBehaviour {
 	public IEnumerator Playoutsound(string word)
 	{
        string url;
-		url = "https://translate.google.com/translate_tts?ie=UTF-8&total=1&idx=0&textlen=32&client=tw-ob&q="+ word +"&tl=zh-CN";
+		url = "https://translate.google.com/translate_tts?ie=UTF-8&total=1&idx=0&textlen=32&client=tw-ob&q="+ Uri.EscapeDataString(word) +"&tl=zh-CN";
        
-        WWW track = new WWW(url);
+        using WWW track = new WWW(url);
         yield return track;
 
 
 
         // The service returns MP3, which is decoded through NAudio because AudioSource cannot play
-        // it directly.
-        audio.clip = NAudioPlayer.FromMp3Data(track.bytes);
-        audio.Play();
+        // it directly. A failed request has nothing to decode and is not played.
+        if (string.IsNullOrEmpty(track.error))
+        {
+            audio.clip = NAudioPlayer.FromMp3Data(track.bytes);
+            audio.Play();
+        }
 		
 		startcollect=true;
 
@@ -159,7 +162,10 @@ public class uploaddata1: MonoBehaviour {
         client.Encoding = System.Text.Encoding.UTF8;
         NameValueCollection data = new NameValueCollection();
         data["data"] = hand;
-        byte[] response = client.UploadValues("http://203.0.113.10/glove/download_data.php", data);
+        // A failed poll counts as an empty reply, so polling goes on.
+        byte[] response = new byte[0];
+        try { response = client.UploadValues("http://203.0.113.10/glove/download_data.php", data); }
+        catch (WebException e) { Debug.Log(e.Message); }
         recv = System.Text.Encoding.UTF8.GetString(response);
         // An empty reply counts as a miss. A non-empty reply takes one miss back off the count.
         if(recv == "")
@@ -319,7 +325,7 @@ public class uploaddata1: MonoBehaviour {
 	        {
 	            for (int i=0; i<42; i++)
 	            {
-	                hands[i] = hands[i] + Convert.ToString(handss[i]);
+	                hands[i] = hands[i] + Convert.ToString(handss[i], System.Globalization.CultureInfo.InvariantCulture);
 	            }
 	            slider.value=120f;
 	        }
@@ -327,7 +333,7 @@ public class uploaddata1: MonoBehaviour {
 	        {
 	            for (int i = 0; i<42; i++)
 	            {
-	                hands[i] = hands[i] + Convert.ToString(handss[i]) + " ";
+	                hands[i] = hands[i] + Convert.ToString(handss[i], System.Globalization.CultureInfo.InvariantCulture) + " ";
 	            }
 	            slider.value=slider.value-1;
 	        }
@@ -347,6 +353,7 @@ public class uploaddata1: MonoBehaviour {
 	                }
 	                hand = hand + hands[i] + ",";
 	            }
+	            try {
 	            using (WebClient client = new WebClient())  {
 
 			        string recv = "";
@@ -360,17 +367,19 @@ public class uploaddata1: MonoBehaviour {
 			        
 			        
 			    }
-
+	            } finally {
 	             
-                // The buffers and counter are reset here so the next window starts empty from
-                // frame 1. Collection then stays off until a poll reply or Playoutsound turns it
-                // on again.
+                // The buffers and counter are reset here, after a failed upload too, so the next
+                // window starts empty from frame 1.
                 for (int i = 0; i < 42; i++)
                 {
                     hands[i] = "";
                 }
                 hand = "";
                 times = 0;
+	            }
+                // Collection then stays off until a poll reply or Playoutsound turns it on again.
+                // A failed upload skips this, so collection goes on and the next window is sent.
                 startcollect=false;
         }
     }

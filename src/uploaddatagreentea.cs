@@ -96,16 +96,19 @@ public class uploaddatagreentea : MonoBehaviour
 
     /// <summary>
     /// Fetches spoken audio for the word from the translate text-to-speech endpoint and plays it.
-    /// The word is appended to the query string without URL-encoding.
+    /// The word is URL-encoded into the query string; a failed request is not played.
     /// </summary>
     public IEnumerator Playoutsound(string word)
     {
         string url = "https://translate.google.com/translate_tts?ie=UTF-8&total=1&idx=0&textlen=32&client=tw-ob&q=" +
-                     word + "&tl=zh-CN";
-        WWW www = new WWW(url);
+                     Uri.EscapeDataString(word) + "&tl=zh-CN";
+        using WWW www = new WWW(url);
         yield return www;
-        audio.clip = NAudioPlayer.FromMp3Data(www.bytes);
-        audio.Play();
+        if (string.IsNullOrEmpty(www.error))
+        {
+            audio.clip = NAudioPlayer.FromMp3Data(www.bytes);
+            audio.Play();
+        }
         // Re-enable sampling only after the audio has started, so the next batch is captured after
         // the spoken feedback begins.
         startcollect = true;
@@ -204,9 +207,18 @@ public class uploaddatagreentea : MonoBehaviour
                 var col = new System.Collections.Specialized.NameValueCollection();
                 // Posts whatever is currently in hand. After each upload this is reset to empty.
                 col["data"] = hand;
-                byte[] resp = wc.UploadValues(
-                    "http://203.0.113.10/glove/download_data.php",
-                    col);
+                // A failed poll counts as an empty answer, so polling goes on.
+                byte[] resp = new byte[0];
+                try
+                {
+                    resp = wc.UploadValues(
+                        "http://203.0.113.10/glove/download_data.php",
+                        col);
+                }
+                catch (System.Net.WebException e)
+                {
+                    Debug.Log(e.Message);
+                }
                 str = System.Text.Encoding.UTF8.GetString(resp);
                 if (str != "")
                 {
@@ -328,14 +340,14 @@ public class uploaddatagreentea : MonoBehaviour
             {
                 for (int i = 0; i < 38; i++)
                 {
-                    hands[i] = hands[i] + Convert.ToString(handss[i]);
+                    hands[i] = hands[i] + Convert.ToString(handss[i], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             else if (times >= 31)
             {
                 for (int i = 0; i < 38; i++)
                 {
-                    hands[i] = hands[i] + Convert.ToString(handss[i]) + " ";
+                    hands[i] = hands[i] + Convert.ToString(handss[i], System.Globalization.CultureInfo.InvariantCulture) + " ";
                 }
             }
 
@@ -353,27 +365,33 @@ public class uploaddatagreentea : MonoBehaviour
                     hand = hand + hands[i] + ",";
                 }
 
-                using (var wc = new System.Net.WebClient())
+                try
                 {
-                    wc.Encoding = System.Text.Encoding.UTF8;
-                    var col = new System.Collections.Specialized.NameValueCollection();
-                    col["data"] = hand;
-                    byte[] resp = wc.UploadValues(
-                        "http://203.0.113.10/glove/upload_data.php",
-                        col);
-                    var responsebody = System.Text.Encoding.UTF8.GetString(resp);
+                    using (var wc = new System.Net.WebClient())
+                    {
+                        wc.Encoding = System.Text.Encoding.UTF8;
+                        var col = new System.Collections.Specialized.NameValueCollection();
+                        col["data"] = hand;
+                        byte[] resp = wc.UploadValues(
+                            "http://203.0.113.10/glove/upload_data.php",
+                            col);
+                        var responsebody = System.Text.Encoding.UTF8.GetString(resp);
+                    }
                 }
-
-                // Buffers must be cleared after upload, or the next batch would append onto this
-                // one.
-                for (int i = 0; i < 38; i++)
+                finally
                 {
-                    hands[i] = "";
-                }
+                    // Buffers must be cleared after upload, a failed one too, or the next batch
+                    // would append onto this one.
+                    for (int i = 0; i < 38; i++)
+                    {
+                        hands[i] = "";
+                    }
 
-                hand = "";
-                times = 0;
-                // Stops sampling until a poll result or a finished playback turns it back on.
+                    hand = "";
+                    times = 0;
+                }
+                // Stops sampling until a poll result or a finished playback turns it back on. A
+                // failed upload skips this, so sampling goes on and the next batch is sent.
                 startcollect = false;
             }
         }

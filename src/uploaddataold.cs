@@ -127,13 +127,16 @@ public class uploaddataold : MonoBehaviour
     public IEnumerator Playoutsound(string word)
     {
         // Fetches spoken audio for the word from the translate text-to-speech endpoint. The word
-        // is not URL-encoded.
+        // is URL-encoded, and a failed request is not played.
         string url = "https://translate.google.com/translate_tts?ie=UTF-8&total=1&idx=0&textlen=32&client=tw-ob&q=" +
-                     word + "&tl=zh-CN";
-        WWW www = new WWW(url);
+                     Uri.EscapeDataString(word) + "&tl=zh-CN";
+        using WWW www = new WWW(url);
         yield return www;
-        audio.clip = NAudioPlayer.FromMp3Data(www.bytes);
-        audio.Play();
+        if (string.IsNullOrEmpty(www.error))
+        {
+            audio.clip = NAudioPlayer.FromMp3Data(www.bytes);
+            audio.Play();
+        }
     }
 
     private void Start()
@@ -262,14 +265,14 @@ public class uploaddataold : MonoBehaviour
         {
             for (int i = 0; i < 38; i++)
             {
-                hands[i] = hands[i] + Convert.ToString(handss[i]);
+                hands[i] = hands[i] + Convert.ToString(handss[i], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         else
         {
             for (int i = 0; i < 38; i++)
             {
-                hands[i] = hands[i] + Convert.ToString(handss[i]) + " ";
+                hands[i] = hands[i] + Convert.ToString(handss[i], System.Globalization.CultureInfo.InvariantCulture) + " ";
             }
         }
 
@@ -358,25 +361,31 @@ public class uploaddataold : MonoBehaviour
                 hand = hand + hands[i] + ",";
             }
 
-            using (var wc = new System.Net.WebClient())
+            try
             {
-                wc.Encoding = System.Text.Encoding.UTF8;
-                var col = new System.Collections.Specialized.NameValueCollection();
-                col["data"] = hand;
-                byte[] resp = wc.UploadValues(
-                    "http://203.0.113.10/glove/upload_data.php",
-                    col);
-                var responsebody = System.Text.Encoding.UTF8.GetString(resp);
-                System.Console.WriteLine(responsebody);
+                using (var wc = new System.Net.WebClient())
+                {
+                    wc.Encoding = System.Text.Encoding.UTF8;
+                    var col = new System.Collections.Specialized.NameValueCollection();
+                    col["data"] = hand;
+                    byte[] resp = wc.UploadValues(
+                        "http://203.0.113.10/glove/upload_data.php",
+                        col);
+                    var responsebody = System.Text.Encoding.UTF8.GetString(resp);
+                    System.Console.WriteLine(responsebody);
+                }
             }
-
-            for (int i = 0; i < 38; i++)
+            finally
             {
-                hands[i] = "";
-            }
+                // A failed upload clears the buffers too, so the next batch starts empty.
+                for (int i = 0; i < 38; i++)
+                {
+                    hands[i] = "";
+                }
 
-            hand = "";
-            times = 0;
+                hand = "";
+                times = 0;
+            }
         }
     }
 }

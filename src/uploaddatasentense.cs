@@ -81,13 +81,16 @@ public class uploaddatasentense : MonoBehaviour
     /// </summary>
     public IEnumerator Playoutsound(string word)
     {
-        String url = "https://translate.google.com/translate_tts?ie=UTF-8&total=1&idx=0&textlen=32&client=tw-ob&q=" + word + "&tl=zh-CN"; 
-        WWW www = new WWW(url);
+        String url = "https://translate.google.com/translate_tts?ie=UTF-8&total=1&idx=0&textlen=32&client=tw-ob&q=" + Uri.EscapeDataString(word) + "&tl=zh-CN"; 
+        using WWW www = new WWW(url);
         yield return www;
         // NAudio decodes the MP3 bytes into a clip because the download is MP3, not a format WWW
-        // can turn into a clip directly.
-        audio.clip = NAudioPlayer.FromMp3Data(www.bytes);
-        audio.Play();
+        // can turn into a clip directly. A failed request has nothing to decode and is not played.
+        if (string.IsNullOrEmpty(www.error))
+        {
+            audio.clip = NAudioPlayer.FromMp3Data(www.bytes);
+            audio.Play();
+        }
         startcollect = true;
     }
     // Start is called before the first frame update
@@ -206,9 +209,11 @@ public class uploaddatasentense : MonoBehaviour
                 client.Encoding = System.Text.Encoding.UTF8;
                 System.Collections.Specialized.NameValueCollection parameters = new System.Collections.Specialized.NameValueCollection();
                 parameters["data"] = hand;
-                // UploadValues blocks the frame until the server answers, and a failed request
-                // throws out of Update, skipping this frame's sampling.
-                byte[] responsebytes = client.UploadValues("http://203.0.113.10/glove/download_data.php", parameters);
+                // UploadValues blocks the frame until the server answers. A failed request counts
+                // as an empty reply, so polling and this frame's sampling go on.
+                byte[] responsebytes = new byte[0];
+                try { responsebytes = client.UploadValues("http://203.0.113.10/glove/download_data.php", parameters); }
+                catch (WebException e) { Debug.Log(e.Message); }
                 responseString = System.Text.Encoding.UTF8.GetString(responsebytes);
                 // An empty reply means nothing was recognized, so the display and the speech are
                 // left unchanged.
@@ -316,7 +321,7 @@ public class uploaddatasentense : MonoBehaviour
         {
             for (int i = 0; i < 42; i++)
             {
-                hands[i] = hands[i] + System.Convert.ToString(handss[i]);
+                hands[i] = hands[i] + System.Convert.ToString(handss[i], System.Globalization.CultureInfo.InvariantCulture);
             }
             Debug.Log(" end: second: " + System.DateTime.Now.Second + "  ms: " + System.DateTime.Now.Millisecond);
         }
@@ -324,7 +329,7 @@ public class uploaddatasentense : MonoBehaviour
         {
             for (int i = 0; i < 42; i++)
             {
-                hands[i] = hands[i] + System.Convert.ToString(handss[i])+" ";
+                hands[i] = hands[i] + System.Convert.ToString(handss[i], System.Globalization.CultureInfo.InvariantCulture)+" ";
             }
             // Slider.value clamps to its range. Over 127 frames the bar empties, and with a
             // minimum of 0 it needs 40 refill steps of +3, within the 59-frame preparation phase.
@@ -344,26 +349,32 @@ public class uploaddatasentense : MonoBehaviour
                 hand = hand + hands[i]+",";
             }
 
-            using (System.Net.WebClient client = new System.Net.WebClient())
+            try
             {
-                client.Encoding = System.Text.Encoding.UTF8;
-                System.Collections.Specialized.NameValueCollection parameters = new System.Collections.Specialized.NameValueCollection();
-                parameters["data"] = hand;
-                Debug.Log("upload start: second: " + System.DateTime.Now.Second + "  ms: " + System.DateTime.Now.Millisecond);
-                byte[] responsebytes = client.UploadValues("http://203.0.113.10/glove/upload_data.php", parameters);
-                string responsebody = System.Text.Encoding.UTF8.GetString(responsebytes);
-                Debug.Log(responsebody);
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                {
+                    client.Encoding = System.Text.Encoding.UTF8;
+                    System.Collections.Specialized.NameValueCollection parameters = new System.Collections.Specialized.NameValueCollection();
+                    parameters["data"] = hand;
+                    Debug.Log("upload start: second: " + System.DateTime.Now.Second + "  ms: " + System.DateTime.Now.Millisecond);
+                    byte[] responsebytes = client.UploadValues("http://203.0.113.10/glove/upload_data.php", parameters);
+                    string responsebody = System.Text.Encoding.UTF8.GetString(responsebytes);
+                    Debug.Log(responsebody);
+                }
             }
-
-            // Clearing every channel and hand here keeps samples from one window out of the next.
-            for (int i = 0; i < 42; i++)
+            finally
             {
-                if (i == 41) { hands[i] = ""; break; }
-                hands[i] = "";
+                // Clearing every channel and hand here, after a failed upload too, keeps samples
+                // from one window out of the next.
+                for (int i = 0; i < 42; i++)
+                {
+                    if (i == 41) { hands[i] = ""; break; }
+                    hands[i] = "";
+                }
+                hand = "";
+                // Restarts the cycle, so the next frame begins a new preparation phase at times 1.
+                times = 0;
             }
-            hand = "";
-            // Restarts the cycle, so the next frame begins a new preparation phase at times 1.
-            times = 0;
         }
     }
 }

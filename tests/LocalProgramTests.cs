@@ -25,13 +25,31 @@ public class LocalProgramTests
     }
 
     [Fact]
+    public void UploadataStaysPausedWhenAPendingAnswerArrives()
+    {
+        Host.Folder();
+        Host.Setup();
+        // The predictor takes a second over each batch, so S at frame 160 comes between the first batch (about frame
+        // 130) and its answer.
+        Host.Wrap(@"C:\Users\Alex Doe\Desktop\1234\dist\predict_test.exe",
+            standIn => "while IFS= read -r l; do [ \"${l%$'\\r'}\" = temp ] && sleep 1; echo \"$l\"; done | '" + standIn + "'");
+        Environment.SetEnvironmentVariable("PREDICT_ANSWERS", "1");
+        string log = Host.Start("uploadata", "--frames", "300", "--pose", Host.StillPose(), "--key", "160:S", "--realtime");
+        Assert.Contains("暂停", log);
+        Assert.Single(log.Split(Environment.NewLine), l => l == "已完成模组加载");
+    }
+
+    [Fact]
     public void Jsontraining3SpeaksTheLastTranslatedLine()
     {
         Host.Folder();
         Host.Setup();
+        Host.SlowShell();
         Environment.SetEnvironmentVariable("NMT_ANSWERS", "你好 谢谢");
-        Host.Run("jsontraining3", "--frames", "800", "--pose", Host.StillPose());
+        Host.Run("jsontraining3", "--frames", "800", "--pose", Host.StillPose(), "--realtime");
         Assert.Equal(Line + Line, File.ReadAllText("C:/Users/user/Desktop/nmt/tmp/sign_infer/sign_infer_in.si"));
+        // The frames end without waiting for the second run, which is still starting its shell.
+        Assert.Single(File.ReadAllLines("spoken.txt"));
         Assert.Equal(new[] { "你好", "谢谢" }, Host.Spoken(2));
     }
 
@@ -40,11 +58,14 @@ public class LocalProgramTests
     {
         Host.Folder();
         Host.Setup();
+        Host.SlowShell();
         File.WriteAllText("F:/nmt/tmp/sign13_infer/sign_infer_out.cn", "你好\n一杯咖啡\n");
         string dir = Directory.GetCurrentDirectory();
         Task run = Task.Run(() => Host.Run("jsontraining4", "--frames", "600", "--pose", Path.Combine(dir, Host.StillPose())));
         Assert.True(run.Wait(TimeSpan.FromSeconds(60)), "cmd never ended");
         Assert.Equal(Line, File.ReadAllText("F:/nmt/tmp/sign13_infer/sign_infer_in.si"));
+        // The frames end without waiting for the shell.
+        Assert.False(File.Exists("spoken.txt"));
         Assert.Equal(new[] { "一杯咖啡" }, Host.Spoken(1));
     }
 }

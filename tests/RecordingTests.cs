@@ -40,6 +40,16 @@ public class RecordingTests
     }
 
     [Fact]
+    public void JSONtrainingShowsTheAnglesWhenTheSaveFails()
+    {
+        Host.Folder();
+        // A folder where the file should be makes the save fail, as a missing drive F would.
+        Directory.CreateDirectory(@"F:\unread.json");
+        string screen = Host.Run("TextTest,JSONtraining", "--frames", "25", "--pose", Host.Pose(1, (f, i) => 33));
+        Assert.Contains("右手拇指: 1: 033.00", screen);
+    }
+
+    [Fact]
     public void Jsontraining2RewritesTheFileWithALineEveryThirtyFrames()
     {
         Host.Folder();
@@ -53,8 +63,9 @@ public class RecordingTests
     public void Jsontraining5SavesOnlyAFullRecording()
     {
         Host.Folder();
-        // S before the recording is full and D after it do nothing to the files; the second recording is saved.
-        Host.Run("jsontraining5", "--frames", "780", "--pose", Host.Pose(1, Angle), "--key", "1:A", "--key", "200:S", "--key", "390:D", "--key", "391:A", "--key", "780:S");
+        // S before the recording is full and D after it do nothing to the files; the second recording is saved, and A
+        // while it waits (full at frame 774) does not start another.
+        Host.Run("jsontraining5", "--frames", "780", "--pose", Host.Pose(1, Angle), "--key", "1:A", "--key", "200:S", "--key", "390:D", "--key", "391:A", "--key", "776:A", "--key", "780:S");
         for (int i = 0; i < 32; i++)
         {
             int value = (int)Fold(Angle(0, Fingers[i % 16] - (i < 16 ? 0 : 48)));
@@ -66,7 +77,8 @@ public class RecordingTests
     public void Jsontraining6SavesThirtyEightRowsAfterAFullRecording()
     {
         Host.Folder();
-        Host.Run("jsontraining6", "--frames", "1030", "--pose", Host.Pose(1, Angle), "--key", "1:A", "--key", "515:D", "--key", "516:A", "--key", "1030:S");
+        // A while the second recording waits (full at frame 1027) does not start another.
+        Host.Run("jsontraining6", "--frames", "1030", "--pose", Host.Pose(1, Angle), "--key", "1:A", "--key", "515:D", "--key", "516:A", "--key", "1028:A", "--key", "1030:S");
         string[] rows = File.ReadAllLines(Directory.GetFiles(".", @"F:\predict_*.txt").Single());
         int[] index = Fingers.Concat(Fingers.Select(i => i - 48)).Concat(new[] { 48, 49, 50, 0, 1, 2 }).ToArray();
         Assert.Equal(index.Select(i => string.Concat(Enumerable.Repeat(Fold(Angle(0, i)) + " ", 128))), rows);

@@ -28,7 +28,7 @@ public class SceneTests
         string[] lines = log.Split(Environment.NewLine);
         Assert.Equal("世界坐标为：(0.00, 0.00, 0.00)", lines[0]);
         Assert.Equal("本地坐标为：(0.00, 0.00, 0.00)", lines[1]);
-        Assert.Equal(2, lines.Count(l => l == "旋转角度为：" + (float)Math.Sin(Math.PI / 4)));
+        Assert.Equal(2, lines.Count(l => l == "旋转角度为：90"));
     }
 
     [Fact]
@@ -36,8 +36,9 @@ public class SceneTests
     {
         Host.Folder();
         string log = Host.Run("test2", "--frames", "180");
-        Assert.Equal(new[] { "a:1", "a:2", "a -0:3", "a -1:6", "a:3" }, log.Split(Environment.NewLine).TakeWhile(l => l != "--- screen ---"));
-        Assert.Contains("Text Gloves: 3" + Environment.NewLine, log);
+        // 1 s left, then the end at 2 s starts it over with 3 s to go (until 5 s).
+        Assert.Equal(new[] { "a:1", "a -0:2", "a -1:5", "a:2", "a:3" }, log.Split(Environment.NewLine).TakeWhile(l => l != "--- screen ---"));
+        Assert.Contains("Text Gloves: 2" + Environment.NewLine, log);
         Assert.Contains("Text Gloves: 123" + Environment.NewLine, Host.Run("test2", "--frames", "59"));
     }
 

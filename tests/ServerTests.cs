@@ -9,8 +9,9 @@ public class ServerTests
 
     /// <summary>Each upload: the given number of series of 128 values, the first from the pose, folded:
     /// with 42 series the right wrist's x (7 * 48 = 336, -24), with 38 the right thumb's z (7 * 53 % 360 = 11).</summary>
-    static void AssertUploads(int uploads, int series)
+    static void AssertUploads(int uploads, int series, string first = null)
     {
+        first ??= series == 42 ? "-24" : "11";
         string[] files = Directory.GetFiles("uploads");
         Assert.Equal(uploads, files.Length);
         foreach (string file in files)
@@ -18,7 +19,7 @@ public class ServerTests
             string[] data = File.ReadAllText(file).Split(',');
             Assert.Equal(series, data.Length);
             Assert.All(data, d => Assert.Equal(128, d.Split(' ').Length));
-            Assert.Equal(string.Join(" ", Enumerable.Repeat(series == 42 ? "-24" : "11", 128)), data[0]);
+            Assert.Equal(string.Join(" ", Enumerable.Repeat(first, 128)), data[0]);
         }
     }
 
@@ -77,5 +78,58 @@ public class ServerTests
         Assert.Contains("Text Count: 辨识结果:杯" + Environment.NewLine, log);
         Assert.Contains("Text Record: 杯\n咖啡\n" + Environment.NewLine, log);
         AssertUploads(2, 42);
+    }
+
+    [Fact]
+    public void Uploaddata1GoesOnAfterAFailedPollAndAFailedUpload()
+    {
+        Host.Folder();
+        // The first poll (frame 30) and the first upload (frame 188, the seventh request) fail.
+        using OutsideServers servers = Host.Servers("start 咖啡 start", 1, 7);
+        string log = Host.Run("uploaddata1", "--frames", "1500", "--pose", Host.StillPose());
+        Assert.Equal(new[] { "開始", "咖啡", "咖啡" }, Said(log));
+        AssertUploads(5, 42);
+    }
+
+    [Fact]
+    public void UploaddatagreenteaGoesOnAfterAFailedPollAndAFailedUpload()
+    {
+        Host.Folder();
+        // The first poll (frame 30) and the first upload (frame 158, the sixth request) fail.
+        using OutsideServers servers = Host.Servers("start 咖啡 start", 1, 6);
+        string log = Host.Run("uploaddatagreentea", "--frames", "1500", "--pose", Host.StillPose());
+        Assert.Equal(new[] { "開始", "咖啡", "咖啡" }, Said(log));
+        AssertUploads(4, 38);
+    }
+
+    [Fact]
+    public void UploaddataoldGoesOnAfterAFailedUploadAndWritesPointDecimals()
+    {
+        Host.Folder();
+        Host.Setup();
+        // The first upload (frame 128, after the polls at 60 and 120) fails.
+        using OutsideServers servers = Host.Servers("", 3);
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Host.Run("uploaddataold", "--frames", "400", "--pose", Host.Pose(1, (f, i) => i * 7 % 360 + 0.5));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+        AssertUploads(2, 38, "11.5");
+    }
+
+    [Fact]
+    public void UploaddatasentenseGoesOnAfterAFailedPollAndAFailedUpload()
+    {
+        Host.Folder();
+        // The first poll (frame 60) and the first upload (frame 188, the fourth request) fail.
+        using OutsideServers servers = Host.Servers("咖啡", 1, 4);
+        string log = Host.Run("uploaddatasentense", "--frames", "430", "--pose", Host.StillPose());
+        Assert.Equal(new[] { "咖啡" }, Said(log));
+        AssertUploads(1, 42);
     }
 }

@@ -25,4 +25,15 @@ public class SpeechTests
         // NAudio's reader reports the decoded length one sample short of the frames' total.
         Assert.Contains($"AudioSource Gloves: {samples - 1} samples, {frequency} Hz, playing", log);
     }
+
+    [Fact]
+    public void HelloWorldPlaysNothingFromAFailedRequest()
+    {
+        Host.Folder();
+        // The request at start fails; the one at frame 120 plays.
+        using OutsideServers servers = Host.Servers("", 1);
+        string log = Host.Run("HelloWorld", "--frames", "120");
+        Assert.DoesNotContain("Exception", log);
+        Assert.Contains(" Hz, playing", log);
+    }
 }

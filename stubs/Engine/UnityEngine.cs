@@ -228,7 +228,7 @@ namespace UnityEngine
             set => euler = new Vector3(Wrap(value.x), Wrap(value.y), Wrap(value.z));
         }
 
-        private static float Wrap(float angle)
+        internal static float Wrap(float angle)
         {
             angle %= 360f;
             if (angle < 0)
@@ -276,6 +276,18 @@ namespace UnityEngine
             Quaternion qy = new Quaternion(0, (float)Math.Sin(e.y * h), 0, (float)Math.Cos(e.y * h));
             Quaternion qz = new Quaternion(0, 0, (float)Math.Sin(e.z * h), (float)Math.Cos(e.z * h));
             return qy * qx * qz;
+        }
+
+        /// <summary>Degrees in [0, 360), taken apart in Unity's order (z, then x, then y).</summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                double d = 180 / Math.PI;
+                return new Vector3(Transform.Wrap((float)(Math.Asin(Math.Clamp(2 * (w * x - y * z), -1, 1)) * d)),
+                    Transform.Wrap((float)(Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y)) * d)),
+                    Transform.Wrap((float)(Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z)) * d)));
+            }
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
@@ -363,9 +375,11 @@ namespace UnityEngine
     }
 
     /// <summary>Downloads with HttpClient through the default proxy; https goes to it as plain http.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public byte[] bytes = new byte[0];
+        /// <summary>Null after a download that succeeded, else what went wrong.</summary>
+        public string error;
 
         public WWW(string url)
         {
@@ -376,11 +390,15 @@ namespace UnityEngine
                 using (HttpClient client = new HttpClient())
                     bytes = client.GetByteArrayAsync(url).GetAwaiter().GetResult();
             }
-            catch (HttpRequestException)
+            catch (HttpRequestException e)
             {
                 // A failed download leaves no bytes, as in Unity.
+                error = e.Message;
             }
         }
+
+        /// <summary>The download is done when the constructor returns, so nothing is left to release.</summary>
+        public void Dispose() { }
     }
 
     public static class JsonUtility
