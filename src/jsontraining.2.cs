@@ -337,7 +337,15 @@ public class jsontraining3 : MonoBehaviour
             System.IO.File.WriteAllText(path, contents);
             // Pro waits for the child cmd to exit, so it and the speech run on a thread of their
             // own, one run at a time, and the frame that triggers a sample does not stall.
-            new System.Threading.Thread(() => { lock (psound) { Pro(); sound(); } }).Start();
+            new System.Threading.Thread(() =>
+            {
+                lock (psound)
+                {
+                    // An error is logged, as the engine does with one thrown from Update.
+                    try { Pro(); sound(); }
+                    catch (Exception e) { UnityEngine.Debug.LogException(e); }
+                }
+            }).Start();
             temp++;
 
         }

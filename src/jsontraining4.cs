@@ -306,7 +306,15 @@ public class jsontraining4 : MonoBehaviour
             // This order matters: the input file must be written before the translation runs, and
             // sound reads the output that run produces. Both run on a thread of their own, one run
             // at a time, so this frame does not wait for them.
-            new System.Threading.Thread(() => { lock (psound) { Pro(); sound(); } }).Start();
+            new System.Threading.Thread(() =>
+            {
+                lock (psound)
+                {
+                    // An error is logged, as the engine does with one thrown from Update.
+                    try { Pro(); sound(); }
+                    catch (Exception e) { UnityEngine.Debug.LogException(e); }
+                }
+            }).Start();
             temp++;
         }
     }
