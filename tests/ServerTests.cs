@@ -80,26 +80,18 @@ public class ServerTests
         AssertUploads(2, 42);
     }
 
-    [Fact]
-    public void Uploaddata1GoesOnAfterAFailedPollAndAFailedUpload()
+    /// <summary>The first poll (frame 30) and the first upload fail: uploaddata1's, at frame 188, is the seventh
+    /// request; greentea's, at frame 158, the sixth.</summary>
+    [Theory]
+    [InlineData("uploaddata1", 7, 5, 42)]
+    [InlineData("uploaddatagreentea", 6, 4, 38)]
+    public void Uploaddata1AndGreenteaGoOnAfterAFailedPollAndAFailedUpload(string script, int upload, int uploads, int series)
     {
         Host.Folder();
-        // The first poll (frame 30) and the first upload (frame 188, the seventh request) fail.
-        using OutsideServers servers = Host.Servers("start 咖啡 start", 1, 7);
-        string log = Host.Run("uploaddata1", "--frames", "1500", "--pose", Host.StillPose());
+        using OutsideServers servers = Host.Servers("start 咖啡 start", 1, upload);
+        string log = Host.Run(script, "--frames", "1500", "--pose", Host.StillPose());
         Assert.Equal(new[] { "開始", "咖啡", "咖啡" }, Said(log));
-        AssertUploads(5, 42);
-    }
-
-    [Fact]
-    public void UploaddatagreenteaGoesOnAfterAFailedPollAndAFailedUpload()
-    {
-        Host.Folder();
-        // The first poll (frame 30) and the first upload (frame 158, the sixth request) fail.
-        using OutsideServers servers = Host.Servers("start 咖啡 start", 1, 6);
-        string log = Host.Run("uploaddatagreentea", "--frames", "1500", "--pose", Host.StillPose());
-        Assert.Equal(new[] { "開始", "咖啡", "咖啡" }, Said(log));
-        AssertUploads(4, 38);
+        AssertUploads(uploads, series);
     }
 
     [Fact]
