@@ -9,7 +9,7 @@ public class HelloWorld : MonoBehaviour
 {
     public AudioSource audio;
     public int times = 0;
-    private string a = "一杯冰紅茶";
+    private string phrase = "一杯冰紅茶";
     public IEnumerator Playoutsound(string word)
     {
         // The word goes into the query string without URL encoding, and the textlen parameter is
@@ -30,7 +30,7 @@ public class HelloWorld : MonoBehaviour
     void Start()
     {
         audio = gameObject.GetComponent<AudioSource>();        
-        StartCoroutine(Playoutsound(a));
+        StartCoroutine(Playoutsound(phrase));
     }
 
     void Update()
@@ -40,7 +40,7 @@ public class HelloWorld : MonoBehaviour
         // last clip has finished.
         if(times==120)
         {
-            StartCoroutine(Playoutsound(a));
+            StartCoroutine(Playoutsound(phrase));
             times = 0;
         }
         

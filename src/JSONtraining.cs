@@ -24,7 +24,7 @@ public class JSONtraining : MonoBehaviour
     private string path;
     GameData gameData = new GameData();
     private Quest q1 = new Quest();
-    private int temp;
+    private int sampleId;
     private int times;
     GameObject RightHandThumb1;
     GameObject RightHandThumb2;
@@ -108,10 +108,10 @@ public class JSONtraining : MonoBehaviour
 
 
 
-        // times counts frames for the sampling interval, and temp is the id for the next sample.
-        // Both start at zero, so ids run 0, 1, 2 and so on.
+        // times counts frames for the sampling interval, and sampleId is the id for the next
+        // sample. Both start at zero, so ids run 0, 1, 2 and so on.
         times = 0;
-        temp = 0;
+        sampleId = 0;
         //創建存檔路徑「unread.json」，存放於「F:\」
         path = @"F:\" + filename;
     }
@@ -223,14 +223,14 @@ public class JSONtraining : MonoBehaviour
             Transeular(ref q1.LeftHandPinky2);
             q1.LeftHandPinky3 = LeftHandPinky3.transform.localEulerAngles.z;
             Transeular(ref q1.LeftHandPinky3);
-            // The id is assigned before temp is incremented, so the first sample gets id 0 and
+            // The id is assigned before sampleId is incremented, so the first sample gets id 0 and
             // each later one gets the next number.
-            q1.id = temp;
+            q1.id = sampleId;
             gameData.quests.Add(q1);
             // SaveData writes the whole list, not just the new entry. The file is rewritten on
             // every sample and its size grows with the number of samples taken.
             SaveData();
-            temp++;
+            sampleId++;
         }
         // This uses the same condition as the sampling block, so the text is rebuilt only right
         // after a new sample. In between, static_text keeps the last values.
@@ -279,7 +279,7 @@ public class JSONtraining : MonoBehaviour
         try
         {
             File.WriteAllText(path, SaveJsonData);
-            Debug.Log("SAVE: " + temp);
+            Debug.Log("SAVE: " + sampleId);
         }
         catch (Exception error)
         {
@@ -304,7 +304,7 @@ public class JSONtraining : MonoBehaviour
             {
                 Debug.Log("Unable to read the save data, file does not exist");
                 // When the file is absent, the in-memory samples are discarded. The next save then
-                // starts a new list, and temp keeps counting from where it was.
+                // starts a new list, and sampleId keeps counting from where it was.
                 gameData = new GameData();
             }
         }

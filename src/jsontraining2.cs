@@ -23,7 +23,7 @@ public class jsontraining2 : MonoBehaviour
 
     private string[] handsabs = new string[32];
 
-    private int temp;
+    private int sampleId;
     private int times;
     private GameObject RightHandThumb1;
     private GameObject RightHandThumb2;
@@ -123,7 +123,7 @@ public class jsontraining2 : MonoBehaviour
         LeftHandPinky3 = LeftHand.transform.GetChild(4).gameObject.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject;
 
         times = 0;
-        temp = 0;
+        sampleId = 0;
 
         // The folder is not created here. If it does not exist, File.WriteAllText throws on every
         // sample.
@@ -306,7 +306,7 @@ public class jsontraining2 : MonoBehaviour
        // Start. The file grows by one line per sample, and its earlier lines from before this run
        // are overwritten.
        System.IO.File.WriteAllText(path, contents);
-            temp++;
+            sampleId++;
 
         }
 

@@ -16,8 +16,8 @@ public class jsontraining3 : MonoBehaviour
     private string[] hands = new string[32];
     private string hand = "";
     private string hand2 = "";
-    private int temp;
-    private string str = "";
+    private int sampleId;
+    private string sentence = "";
     private int times;
 
     private string[] handsabs = new string[32];
@@ -113,8 +113,8 @@ public class jsontraining3 : MonoBehaviour
 
     }
     /// <summary>
-    /// Only the last line of the output file is kept in str, so earlier translations are ignored;
-    /// if the file is empty, str keeps the previous sentence.
+    /// Only the last line of the output file is kept in sentence, so earlier translations are
+    /// ignored; if the file is empty, sentence keeps the previous one.
     /// </summary>
     public void sound()
     {
@@ -125,7 +125,7 @@ public class jsontraining3 : MonoBehaviour
             while ((line = fs.ReadLine()) != null)
             {
                 UnityEngine.Debug.Log(line);
-                str = line;
+                sentence = line;
 
             }
 
@@ -136,7 +136,7 @@ public class jsontraining3 : MonoBehaviour
         psound.StartInfo.CreateNoWindow = true;
         // The sentence is passed as a single argument string, so spaces in it split into separate
         // arguments unless the receiving program rejoins them.
-        psound.StartInfo.Arguments = str;
+        psound.StartInfo.Arguments = sentence;
 
         psound.Start();
 
@@ -187,7 +187,7 @@ public class jsontraining3 : MonoBehaviour
         LeftHandPinky2 = LeftHand.transform.GetChild(4).gameObject.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject;
         LeftHandPinky3 = LeftHand.transform.GetChild(4).gameObject.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject;
         times = 0;
-        temp = 0;
+        sampleId = 0;
         path = @"C:\Users\user\Desktop\nmt\tmp\sign_infer\sign_infer_in.si";
     }
 
@@ -224,7 +224,7 @@ public class jsontraining3 : MonoBehaviour
             gameData.time = DateTime.Now.ToShortTimeString();
             // Each sample is a new Quest, so every list entry keeps its own id.
             q1 = new Quest();
-            q1.id = temp;
+            q1.id = sampleId;
             gameData.quests.Add(q1);
             // Slot order is fixed: 0-15 right hand, 16-31 left hand; each thumb gives z then y for
             // both joints, every other joint gives z only. Reordering changes the file columns.
@@ -346,7 +346,7 @@ public class jsontraining3 : MonoBehaviour
                     catch (Exception e) { UnityEngine.Debug.LogException(e); }
                 }
             }).Start();
-            temp++;
+            sampleId++;
 
         }
     }

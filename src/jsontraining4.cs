@@ -49,10 +49,10 @@ public class jsontraining4 : MonoBehaviour
     string[] hands = new string[32];
     String hand = "";
     String hand2 = "";
-    string str = "";
+    string sentence = "";
     string[] handsabs = new string[32];
     int times;
-    int temp;
+    int sampleId;
     string pyexePath = @"C:\Users\DevUser\Desktop\Test_final\test2\dist\main.exe";
     string contents;
     string psoundPath = @"C:\Users\DevUser\Desktop\Demo\Debug\Demo.exe";
@@ -105,19 +105,19 @@ public class jsontraining4 : MonoBehaviour
         using (StreamReader sr = new StreamReader(@"F://nmt//tmp//sign13_infer//sign_infer_out.cn"))
         {
             String line;
-            // Only the last line of the file survives in str. If the file is empty, str keeps the
-            // sentence from the previous call.
+            // Only the last line of the file survives in sentence. If the file is empty, sentence
+            // keeps the one from the previous call.
             while ((line = sr.ReadLine()) != null)
             {
                 UnityEngine.Debug.Log(line);
-                str = line;
+                sentence = line;
             }
         }
         psound.StartInfo.FileName = psoundPath;
         psound.StartInfo.UseShellExecute = false;
         psound.StartInfo.CreateNoWindow = true;
-        // str becomes the whole argument string for the speech program.
-        psound.StartInfo.Arguments = str;
+        // sentence becomes the whole argument string for the speech program.
+        psound.StartInfo.Arguments = sentence;
         psound.Start();
         // This waits at most one second. Close then releases this component's handle only and does
         // not end the speech program.
@@ -164,7 +164,7 @@ public class jsontraining4 : MonoBehaviour
         LeftHandPinky2 = LeftHand.transform.GetChild(4).gameObject.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject;
         LeftHandPinky3 = LeftHand.transform.GetChild(4).gameObject.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject.transform.GetChild(0).gameObject;
         times = 0;
-        temp = 0;
+        sampleId = 0;
         // The directory must exist for File.WriteAllText to succeed.
         path = @"F:\nmt\tmp\sign13_infer\" + filename;
     }
@@ -197,7 +197,7 @@ public class jsontraining4 : MonoBehaviour
             gameData.time = DateTime.Now.ToShortTimeString();
             // Each sample is a new Quest, so every list entry keeps its own id.
             q1 = new Quest();
-            q1.id = temp;
+            q1.id = sampleId;
             gameData.quests.Add(q1);
             // Slots 0 to 15 are the right hand and 16 to 31 the left. Slots 1, 3, 17 and 19 are
             // thumb y angles, and every other slot is a z angle. The inference input relies on
@@ -315,7 +315,7 @@ public class jsontraining4 : MonoBehaviour
                     catch (Exception e) { UnityEngine.Debug.LogException(e); }
                 }
             }).Start();
-            temp++;
+            sampleId++;
         }
     }
 }

@@ -6,12 +6,12 @@ using UnityEngine.UI;
 public class test2 : MonoBehaviour {
 
     public Text text;
-    private double a;
+    private double endTime;
     private int times;
     // Start is called before the first frame update
     void Start() {
         text.GetComponent<Text>().text = "123";
-        a = 2;
+        endTime = 2;
         times = 0;     
     }
 
@@ -19,16 +19,16 @@ public class test2 : MonoBehaviour {
     void Update() {
         times++;
         if (times == 60) {
-            // a is the time the countdown ends; once it is reached the countdown starts over.
-            if (a <= Time.time) {
+            // endTime is the time the countdown ends; once it is reached the countdown starts over.
+            if (endTime <= Time.time) {
                 // Time.time does not change within a frame, so after this reset 3 seconds are left.
-                a = Time.time + 3;
+                endTime = Time.time + 3;
                 print("a -0:" + Time.time);
-                print("a -1:" + a);
+                print("a -1:" + endTime);
             }
             print("a:" + Time.time);
             // The Text shows the seconds left.
-            text.GetComponent<Text>().text = Convert.ToString(a - Time.time);
+            text.GetComponent<Text>().text = Convert.ToString(endTime - Time.time);
             times = 0;
         }
     }

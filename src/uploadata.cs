@@ -94,7 +94,7 @@ public class uploadata : MonoBehaviour
     /// </summary>
     public void pro()
     {
-        string temp = "";
+        string word = "";
         p.StartInfo.FileName = pyexePath;
         p.StartInfo.UseShellExecute = false;
         p.StartInfo.RedirectStandardOutput = true;
@@ -104,50 +104,50 @@ public class uploadata : MonoBehaviour
         // The handler reads and writes the static state and phrase that Update also touches.
         p.OutputDataReceived += new DataReceivedEventHandler((s, ea) =>
         {
-            temp = Convert.ToString(ea.Data);
+            word = ea.Data;
             // Predictor lines are matched with their trailing space, so "1" without the space
             // falls to the default case. Class 12 and any unrecognised line both map to "-", the
             // neutral or start gesture.
-            switch (temp)
+            switch (word)
             {
                 case "1 ":
-                    temp = "咖啡";
+                    word = "咖啡";
                     break;
                 case "2 ":
-                    temp = "杯";
+                    word = "杯";
                     break;
                 case "3 ":
-                    temp = "绿茶";
+                    word = "绿茶";
                     break;
                 case "4 ":
-                    temp = "多少";
+                    word = "多少";
                     break;
                 case "5 ":
-                    temp = "冰";
+                    word = "冰";
                     break;
                 case "6 ":
-                    temp = "我";
+                    word = "我";
                     break;
                 case "7 ":
-                    temp = "钱";
+                    word = "钱";
                     break;
                 case "8 ":
-                    temp = "一";
+                    word = "一";
                     break;
                 case "9 ":
-                    temp = "请";
+                    word = "请";
                     break;
                 case "10 ":
-                    temp = "要";
+                    word = "要";
                     break;
                 case "11 ":
-                    temp = "你";
+                    word = "你";
                     break;
                 case "12 ":
-                    temp = "-";
+                    word = "-";
                     break;
                 default:
-                    temp = "-";
+                    word = "-";
                     break;
             }
 
@@ -157,7 +157,7 @@ public class uploadata : MonoBehaviour
             lock (p)
             {
                 // A neutral answer while idle or already armed arms recognition.
-                if (temp == "-")
+                if (word == "-")
                 {
                     if (state == 1 || state == 2)
                     {
@@ -166,17 +166,17 @@ public class uploadata : MonoBehaviour
                     }
                 }
             
-                if (temp != "-")
+                if (word != "-")
                 {
                     // Words count only after the start gesture. The first word moves the state to 3.
                     if (state == 2 || state == 3)
                     {
-                        sound(temp);
+                        sound(word);
                         // Stops the same word from being appended twice in a row, since consecutive
                         // batches often give the same answer. The word is still spoken each time.
-                        if (!recongize_string.EndsWith(temp))
+                        if (!recongize_string.EndsWith(word))
                         {
-                            recongize_string += temp;
+                            recongize_string += word;
                         }
                         state = 3;
                         Debug.Log(recongize_string);
@@ -186,7 +186,7 @@ public class uploadata : MonoBehaviour
 
                 // A neutral answer after words ends the phrase. The whole phrase is spoken, then
                 // cleared, and the state goes back to waiting.
-                if(temp=="-"&&state==3)
+                if(word=="-"&&state==3)
                 {
                     state = 1;
 
@@ -201,7 +201,7 @@ public class uploadata : MonoBehaviour
                 // loading. This block runs last, so a "-" received in state 0 only sets state 1 and
                 // does not also arm. A later answer in state 0 was pending when S paused, and leaves
                 // the pause alone.
-                if (temp != "" && state == 0 && !loaded)
+                if (word != "" && state == 0 && !loaded)
                 {
                     loaded = true;
                     Debug.Log("已完成模组加载");
