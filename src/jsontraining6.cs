@@ -213,9 +213,8 @@ public class jsontraining6 : MonoBehaviour {
 
                 for (int i = 0; i < 38; i++) {
                     // hands[i] starts as null, and string concatenation treats null as empty, so
-                    // no initialisation is needed. The unary plus just makes the double the first
-                    // operand.
-                    hands[i] +=  +handss[i] + " ";
+                    // no initialisation is needed.
+                    hands[i] += handss[i] + " ";
                 }
             }
             // Sampling stops with times left at 512, which is the only value that lets S or D act.

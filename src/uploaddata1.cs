@@ -356,13 +356,11 @@ public class uploaddata1: MonoBehaviour {
 	            try {
 	            using (WebClient client = new WebClient())  {
 
-			        string recv = "";
 
 			        client.Encoding = System.Text.Encoding.UTF8;
 			        NameValueCollection data = new NameValueCollection();
 			        data["data"] = hand;
-			        byte[] response = client.UploadValues("http://203.0.113.10/glove/upload_data.php", data);
-			        recv = System.Text.Encoding.UTF8.GetString(response);
+			        client.UploadValues("http://203.0.113.10/glove/upload_data.php", data);
 			        
 			        
 			        

@@ -372,10 +372,9 @@ public class uploaddatagreentea : MonoBehaviour
                         wc.Encoding = System.Text.Encoding.UTF8;
                         var col = new System.Collections.Specialized.NameValueCollection();
                         col["data"] = hand;
-                        byte[] resp = wc.UploadValues(
+                        wc.UploadValues(
                             "http://203.0.113.10/glove/upload_data.php",
                             col);
-                        var responsebody = System.Text.Encoding.UTF8.GetString(resp);
                     }
                 }
                 finally

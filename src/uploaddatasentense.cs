@@ -189,7 +189,7 @@ public class uploaddatasentense : MonoBehaviour
     /// </summary>
     public static void Transeular2(ref double x)
     {
-        if ((x) > 180) { x = x - 360; }
+        if (x > 180) { x = x - 360; }
     }
 
     // Update is called once per frame
@@ -231,59 +231,59 @@ public class uploaddatasentense : MonoBehaviour
         }
         // This order defines the channel layout the server receives. Only the wrist and the first
         // thumb joint give all three axes; the other joints give one or two.
-        handss[0] = (double)RightHand.transform.localEulerAngles.x;
-        handss[1] = (double)RightHand.transform.localEulerAngles.y;
-        handss[2] = (double)RightHand.transform.localEulerAngles.z;
+        handss[0] = RightHand.transform.localEulerAngles.x;
+        handss[1] = RightHand.transform.localEulerAngles.y;
+        handss[2] = RightHand.transform.localEulerAngles.z;
 
-        handss[3] = (double)RightHandThumb1.transform.localEulerAngles.x;
-        handss[4] = (double)RightHandThumb1.transform.localEulerAngles.y;
-        handss[5] = (double)RightHandThumb1.transform.localEulerAngles.z;
-        handss[6] = (double)RightHandThumb2.transform.localEulerAngles.y;
-        handss[7] = (double)RightHandThumb2.transform.localEulerAngles.z;
-        handss[8] = (double)RightHandThumb3.transform.localEulerAngles.y;
+        handss[3] = RightHandThumb1.transform.localEulerAngles.x;
+        handss[4] = RightHandThumb1.transform.localEulerAngles.y;
+        handss[5] = RightHandThumb1.transform.localEulerAngles.z;
+        handss[6] = RightHandThumb2.transform.localEulerAngles.y;
+        handss[7] = RightHandThumb2.transform.localEulerAngles.z;
+        handss[8] = RightHandThumb3.transform.localEulerAngles.y;
 
-        handss[9] = (double)RightHandIndex1.transform.localEulerAngles.z;
-        handss[10] = (double)RightHandIndex2.transform.localEulerAngles.z;
-        handss[11] = (double)RightHandIndex3.transform.localEulerAngles.z;
+        handss[9] = RightHandIndex1.transform.localEulerAngles.z;
+        handss[10] = RightHandIndex2.transform.localEulerAngles.z;
+        handss[11] = RightHandIndex3.transform.localEulerAngles.z;
 
-        handss[12] = (double)RightHandMiddle1.transform.localEulerAngles.z;
-        handss[13] = (double)RightHandMiddle2.transform.localEulerAngles.z;
-        handss[14] = (double)RightHandMiddle3.transform.localEulerAngles.z;
+        handss[12] = RightHandMiddle1.transform.localEulerAngles.z;
+        handss[13] = RightHandMiddle2.transform.localEulerAngles.z;
+        handss[14] = RightHandMiddle3.transform.localEulerAngles.z;
 
-        handss[15] = (double)RightHandRing1.transform.localEulerAngles.z;
-        handss[16] = (double)RightHandRing2.transform.localEulerAngles.z;
-        handss[17] = (double)RightHandRing3.transform.localEulerAngles.z;
+        handss[15] = RightHandRing1.transform.localEulerAngles.z;
+        handss[16] = RightHandRing2.transform.localEulerAngles.z;
+        handss[17] = RightHandRing3.transform.localEulerAngles.z;
 
-        handss[18] = (double)RightHandPinky1.transform.localEulerAngles.z;
-        handss[19] = (double)RightHandPinky2.transform.localEulerAngles.z;
-        handss[20] = (double)RightHandPinky3.transform.localEulerAngles.z;
+        handss[18] = RightHandPinky1.transform.localEulerAngles.z;
+        handss[19] = RightHandPinky2.transform.localEulerAngles.z;
+        handss[20] = RightHandPinky3.transform.localEulerAngles.z;
 
-        handss[21] = (double)LeftHand.transform.localEulerAngles.x;
-        handss[22] = (double)LeftHand.transform.localEulerAngles.y;
-        handss[23] = (double)LeftHand.transform.localEulerAngles.z;
+        handss[21] = LeftHand.transform.localEulerAngles.x;
+        handss[22] = LeftHand.transform.localEulerAngles.y;
+        handss[23] = LeftHand.transform.localEulerAngles.z;
 
-        handss[24] = (double)LeftHandThumb1.transform.localEulerAngles.x;
-        handss[25] = (double)LeftHandThumb1.transform.localEulerAngles.y;
-        handss[26] = (double)LeftHandThumb1.transform.localEulerAngles.z;
-        handss[27] = (double)LeftHandThumb2.transform.localEulerAngles.y;
-        handss[28] = (double)LeftHandThumb2.transform.localEulerAngles.z;
-        handss[29] = (double)LeftHandThumb3.transform.localEulerAngles.y;
+        handss[24] = LeftHandThumb1.transform.localEulerAngles.x;
+        handss[25] = LeftHandThumb1.transform.localEulerAngles.y;
+        handss[26] = LeftHandThumb1.transform.localEulerAngles.z;
+        handss[27] = LeftHandThumb2.transform.localEulerAngles.y;
+        handss[28] = LeftHandThumb2.transform.localEulerAngles.z;
+        handss[29] = LeftHandThumb3.transform.localEulerAngles.y;
 
-        handss[30] = (double)LeftHandIndex1.transform.localEulerAngles.z;
-        handss[31] = (double)LeftHandIndex2.transform.localEulerAngles.z;
-        handss[32] = (double)LeftHandIndex3.transform.localEulerAngles.z;
+        handss[30] = LeftHandIndex1.transform.localEulerAngles.z;
+        handss[31] = LeftHandIndex2.transform.localEulerAngles.z;
+        handss[32] = LeftHandIndex3.transform.localEulerAngles.z;
 
-        handss[33] = (double)LeftHandMiddle1.transform.localEulerAngles.z;
-        handss[34] = (double)LeftHandMiddle2.transform.localEulerAngles.z;
-        handss[35] = (double)LeftHandMiddle3.transform.localEulerAngles.z;
+        handss[33] = LeftHandMiddle1.transform.localEulerAngles.z;
+        handss[34] = LeftHandMiddle2.transform.localEulerAngles.z;
+        handss[35] = LeftHandMiddle3.transform.localEulerAngles.z;
 
-        handss[36] = (double)LeftHandRing1.transform.localEulerAngles.z;
-        handss[37] = (double)LeftHandRing2.transform.localEulerAngles.z;
-        handss[38] = (double)LeftHandRing3.transform.localEulerAngles.z;
+        handss[36] = LeftHandRing1.transform.localEulerAngles.z;
+        handss[37] = LeftHandRing2.transform.localEulerAngles.z;
+        handss[38] = LeftHandRing3.transform.localEulerAngles.z;
 
-        handss[39] = (double)LeftHandPinky1.transform.localEulerAngles.z;
-        handss[40] = (double)LeftHandPinky2.transform.localEulerAngles.z;
-        handss[41] = (double)LeftHandPinky3.transform.localEulerAngles.z;
+        handss[39] = LeftHandPinky1.transform.localEulerAngles.z;
+        handss[40] = LeftHandPinky2.transform.localEulerAngles.z;
+        handss[41] = LeftHandPinky3.transform.localEulerAngles.z;
         for (int i=0;i<42;i++)
         {
             Transeular2(ref handss[i]);
@@ -368,7 +368,6 @@ public class uploaddatasentense : MonoBehaviour
                 // from one window out of the next.
                 for (int i = 0; i < 42; i++)
                 {
-                    if (i == 41) { hands[i] = ""; break; }
                     hands[i] = "";
                 }
                 hand = "";
