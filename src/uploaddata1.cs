@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;                                                                                     
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Net;
 using System.Collections.Specialized;
 using System.Text;
